@@ -14,18 +14,24 @@ namespace ElteRio.Caching
             switch (_CacheStore)
             {
                 case enCacheStore.Btrieve:
+                    _cache = new CAppBTrieveCache();
                     break;
                 case enCacheStore.Database:
+                    _cache = new CAppDbCache();
                     break;
                 case enCacheStore.FileBased:
+                    _cache = new CAppFileBasedCache();
                     break;
                 case enCacheStore.Radis:
+                    _cache = new CAppRadisCache();
                     break;
                 case enCacheStore.NCache:
+                    _cache = new CAppNCache();
                     break;
                 case enCacheStore.Custom:
                     break;
                 case enCacheStore.Memory:
+                    _cache = new CAppMemCache();
                     break;
             }
 
