@@ -143,8 +143,8 @@ namespace ElteRio.MachineLearning.Face
                     video_height = _VideoScreen.Height;
                 }
                 m_VideoCapture = new VideoCapture(m_VideoDeviceIndex);
-                m_VideoCapture.Set(CaptureProperty.FrameWidth, video_width);
-                m_VideoCapture.Set(CaptureProperty.FrameHeight, video_height);
+                m_VideoCapture.Set(VideoCaptureProperties.FrameWidth, video_width);
+                m_VideoCapture.Set(VideoCaptureProperties.FrameHeight, video_height);
             }
 
             // The timer ticks on the UI thread every 100 ms, starting when construction ends.
@@ -186,7 +186,7 @@ namespace ElteRio.MachineLearning.Face
                 var strongFaces = this.m_FaceDetector.DetectMultiScale(image: _mat_video,
                                                                         scaleFactor: 1.3,
                                                                         minNeighbors: 5,
-                                                                        flags: HaarDetectionType.ScaleImage | HaarDetectionType.DoRoughSearch,
+                                                                        flags: HaarDetectionTypes.ScaleImage | HaarDetectionTypes.DoRoughSearch,
                                                                         minSize: null,
                                                                         maxSize: null);
 

@@ -1,0 +1,21 @@
+namespace ElteRio.MachineLearning.Face
+{
+    using OpenCvSharp;
+
+    /// <summary>
+    /// Class CFaceConstants holds the values that CFaceTrainer and CFaceRecognizer share.
+    /// </summary>
+    public static class CFaceConstants
+    {
+        /// <summary>
+        /// Every enrolled and queued face is resized to this, so Eigen and Fisher see one size.
+        /// </summary>
+        public static readonly Size MAX_FRAM_SIZE = new Size(100, 100);
+
+        /// <summary>
+        /// Matches a recognizer pass needs. Each detector tick releases the previous face, so a
+        /// pass counts only the newest one.
+        /// </summary>
+        public const int FATCH_MATCH_VERIFY_COUNT = 1;
+    }
+}
