@@ -20,6 +20,28 @@ namespace ElteRio.MachineLearning
     }
     #endregion
 
+    #region Wrapper Class for the System Device Enumerator
+    /// <summary>
+    /// DirectShow's System Device Enumerator (CLSID_SystemDeviceEnum). Creating it with new asks
+    /// COM for the object behind ICreateDevEnum.
+    /// </summary>
+    [ComImport, Guid("62BE5D10-60EB-11D0-BD3B-00A0C911CE86")]
+    internal class CSystemDeviceEnum
+    {
+    }
+
+    /// <summary>
+    /// IEnumMoniker under its own IID, with Next handing back raw pointers: Mono does not marshal
+    /// an [Out] array of interfaces back, raw pointers work on Mono and on .NET alike.
+    /// </summary>
+    [ComImport, Guid("00000102-0000-0000-C000-000000000046"), InterfaceType(ComInterfaceType.InterfaceIsIUnknown)]
+    internal interface IEnumMonikerPointers
+    {
+        [PreserveSig]
+        int Next([In] int celt, [Out] IntPtr[] rgelt, [In] IntPtr pceltFetched);
+    }
+    #endregion
+
     #region Wrapper Class for IPropertyBag
     /// <summary>
     /// Reads per-device values such as a capture device's friendly name.
