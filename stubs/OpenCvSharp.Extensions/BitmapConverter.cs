@@ -41,7 +41,7 @@ namespace OpenCvSharp.Extensions
             try
             {
                 byte[] row = new byte[mat.Cols * mat.Channels()];
-                for (int y = 0; y < mat.Rows; y++)
+                for (int y = 0, rows = mat.Rows; y < rows; y++)
                 {
                     IntPtr bitmapRow = data.Scan0 + y * data.Stride;
                     Marshal.Copy(toBitmap ? mat.Ptr(y) : bitmapRow, row, 0, row.Length);
