@@ -1,6 +1,7 @@
 namespace ElteRio.Tests
 {
     using System;
+    using System.Collections.Generic;
     using System.Diagnostics;
     using System.Drawing;
     using System.IO;
@@ -31,9 +32,21 @@ namespace ElteRio.Tests
             }
         }
 
+        private static Image[] m_EnrolledFaces;
+
         public static void SetUpCameras()
         {
         }
+
+        /// <summary>
+        /// The faces of person A and person B, enrolled once from their stand-in cameras.
+        /// </summary>
+        public static Image[] EnrolledFaces()
+        {
+            return m_EnrolledFaces ?? (m_EnrolledFaces = new[] { CaptureFace(PersonA), CaptureFace(PersonB) });
+        }
+
+        public static readonly Dictionary<int, string> Names = new Dictionary<int, string> { { 1, "Person A" }, { 2, "Person B" } };
 
         /// <summary>
         /// Pumps messages until the condition holds or the seconds run out; returns the condition.
