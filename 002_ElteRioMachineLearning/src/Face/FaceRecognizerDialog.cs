@@ -25,13 +25,13 @@ namespace ElteRio.MachineLearning.Face
 
         /// <summary>
         /// Recomputed from the primary screen's working area on every read. On a 1920x1040 working
-        /// area this gives (1720, 860).
+        /// area this gives (1720, 840).
         /// </summary>
         public Point LocationPoint
         {
             get 
 			{
-			    return new Point(Screen.PrimaryScreen.WorkingArea.Width - 200, Screen.PrimaryScreen.WorkingArea.Height - 180);
+			    return new Point(Screen.PrimaryScreen.WorkingArea.Width - 200, Screen.PrimaryScreen.WorkingArea.Height - 200);
 			}
             set 
 			{ 
