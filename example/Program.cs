@@ -31,6 +31,8 @@ namespace ElteRio.Example
             {
                 using (FaceTrainerDialog trainer = new FaceTrainerDialog { Title = "Enrol " + name })
                 {
+                    // Without a chosen camera there is nothing to capture: the dialog closes again.
+                    trainer.Shown += (sender, e) => { if (trainer.FaceTrainer == null) trainer.Close(); };
                     if (trainer.ShowDialog() == DialogResult.OK)
                     {
                         ids.Add(ids.Count + 1);

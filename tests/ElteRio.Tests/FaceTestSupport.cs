@@ -19,10 +19,16 @@ namespace ElteRio.Tests
     {
         public const int PersonA = 0, PersonB = 1, NoFace = 2, SmallFace = 3;
 
-        static FaceTestSupport()
+        private static Image[] m_EnrolledFaces;
+
+        public static readonly Dictionary<int, string> Names = new Dictionary<int, string> { { 1, "Person A" }, { 2, "Person B" } };
+
+        /// <summary>
+        /// Points stand-in cameras 0 to 3 at the test frames. Windows Forms starts first: under
+        /// Mono it starts GTK 2 for its colours, which aborts once OpenCV's GTK 3 is loaded.
+        /// </summary>
+        public static void SetUpCameras()
         {
-            // Under Mono, Windows Forms starts GTK 2 for its colours, which aborts once OpenCV's
-            // GTK 3 is loaded: start Windows Forms first, as a host program does.
             Application.DoEvents();
             string data = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data");
             string[] frames = { "a%d.bmp", "b%d.bmp", "none%d.bmp", "small%d.bmp" };
@@ -32,12 +38,6 @@ namespace ElteRio.Tests
             }
         }
 
-        private static Image[] m_EnrolledFaces;
-
-        public static void SetUpCameras()
-        {
-        }
-
         /// <summary>
         /// The faces of person A and person B, enrolled once from their stand-in cameras.
         /// </summary>
@@ -45,8 +45,6 @@ namespace ElteRio.Tests
         {
             return m_EnrolledFaces ?? (m_EnrolledFaces = new[] { CaptureFace(PersonA), CaptureFace(PersonB) });
         }
-
-        public static readonly Dictionary<int, string> Names = new Dictionary<int, string> { { 1, "Person A" }, { 2, "Person B" } };
 
         /// <summary>
         /// Pumps messages until the condition holds or the seconds run out; returns the condition.

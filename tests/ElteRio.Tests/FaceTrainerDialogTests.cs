@@ -48,7 +48,7 @@ namespace ElteRio.Tests
                 FaceTestSupport.PumpUntil(() => false, 1.5);
                 FaceTestSupport.Find<Button>(dialog, "btnCapture").PerformClick();
                 FaceTestSupport.PumpUntil(() => false, 0.3);
-                Assert.True(dialog.Visible);
+                Assert.Equal(DialogResult.None, dialog.DialogResult);
                 Assert.Equal(0, detected);
                 Assert.Null(dialog.LastFaceDetected);
                 dialog.Close();
