@@ -60,8 +60,7 @@ static HRESULT Release(Object *self)
     return refs;
 }
 
-/* Each object answers IUnknown and its own interface; IMoniker also covers the IPersist and
- * IPersistStream it derives from, which nothing here asks for. */
+/* Each object answers IUnknown and its own interface, the two that Mono asks for. */
 static HRESULT QueryInterface(Object *self, const GUID *iid, void **result)
 {
     const GUID *own = self->vtable == DevEnumVtable ? &IID_ICreateDevEnum
