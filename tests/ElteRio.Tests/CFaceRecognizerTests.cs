@@ -4,6 +4,7 @@ namespace ElteRio.Tests
     using System.Drawing;
     using System.Windows.Forms;
     using ElteRio.MachineLearning.Face;
+    using OpenCvSharp.Extensions;
     using Xunit;
 
     public class CFaceRecognizerTests
@@ -41,6 +42,32 @@ namespace ElteRio.Tests
                 recognizer.Train(new List<int> { 1, 2 }, FaceTestSupport.Names, new List<Image> { this.faces[0] });
                 Assert.Empty(recognizer.FaceIdList);
                 Assert.Empty(recognizer.FaceImagesList);
+            }
+        }
+
+        [Fact]
+        public void WithoutAScreenTheQueuedFacesAreRecognized()
+        {
+            using (CFaceRecognizer recognizer = new CFaceRecognizer(FaceTestSupport.PersonA, null))
+            {
+                string recognized = null;
+                recognizer.OnFaceRecognized += (faceId, name, image) => recognized = faceId + " " + name;
+                recognizer.Train(new List<int> { 1, 2 }, FaceTestSupport.Names, new List<Image>(this.faces));
+                recognizer.m_DetectedFacesQueue.Enqueue(((Bitmap)this.faces[1]).ToMat());
+                recognizer.ContinueRecognizing = true;
+                Assert.True(FaceTestSupport.PumpUntil(() => recognized != null));
+                Assert.Equal("2 Person B", recognized);
+            }
+        }
+
+        [Fact]
+        public void FacesQueuedBeforeAPassStayUsable()
+        {
+            using (PictureBox screen = new PictureBox { Width = 198, Height = 178 })
+            using (CFaceRecognizer recognizer = new CFaceRecognizer(FaceTestSupport.PersonA, screen))
+            {
+                Assert.True(FaceTestSupport.PumpUntil(() => recognizer.m_DetectedFacesQueue.Count >= 2));
+                Assert.DoesNotContain(recognizer.m_DetectedFacesQueue, face => face.IsDisposed);
             }
         }
 

@@ -13,7 +13,7 @@ namespace ElteRio.Tests
         {
             Image[] faces = FaceTestSupport.EnrolledFaces();
             using (Form host = new Form { Width = 800, Height = 600 })
-            using (FaceRecognizerDialog dialog = new FaceRecognizerDialog { VideoDeviceIndex = FaceTestSupport.PersonB })
+            using (FaceRecognizerDialog dialog = new FaceRecognizerDialog { VideoDeviceIndex = FaceTestSupport.PersonB, ContinueRecognizing = true })
             {
                 List<string> recognized = new List<string>();
                 dialog.OnFaceRecognized += (faceId, name, image) => recognized.Add(faceId + " " + name);
@@ -22,7 +22,6 @@ namespace ElteRio.Tests
                 host.Controls.Add(dialog);
                 dialog.Show();
                 dialog.Train(new List<int> { 1, 2 }, FaceTestSupport.Names, new List<Image>(faces));
-                dialog.ContinueRecognizing = true;
 
                 Assert.True(FaceTestSupport.PumpUntil(() => recognized.Count > 0));
                 FaceTestSupport.PumpUntil(() => false, 1);

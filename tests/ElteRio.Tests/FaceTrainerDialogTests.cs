@@ -46,6 +46,7 @@ namespace ElteRio.Tests
                 dialog.Show();
                 Assert.True(FaceTestSupport.PumpUntil(() => dialog.FaceTrainer != null));
                 FaceTestSupport.PumpUntil(() => false, 1.5);
+                Assert.Null(dialog.FaceTrainer.GetFaceImage());
                 FaceTestSupport.Find<Button>(dialog, "btnCapture").PerformClick();
                 FaceTestSupport.PumpUntil(() => false, 0.3);
                 Assert.Equal(DialogResult.None, dialog.DialogResult);

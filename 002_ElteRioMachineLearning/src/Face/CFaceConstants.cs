@@ -13,8 +13,8 @@ namespace ElteRio.MachineLearning.Face
         public static readonly Size MAX_FRAM_SIZE = new Size(100, 100);
 
         /// <summary>
-        /// Matches a recognizer pass needs. Each detector tick releases the previous face, so a
-        /// pass counts only the newest one.
+        /// Matches a recognizer pass needs. The detector and the recognizer both tick every 100 ms,
+        /// so a pass mostly holds a single face.
         /// </summary>
         public const int FATCH_MATCH_VERIFY_COUNT = 1;
     }

@@ -334,7 +334,13 @@ namespace ElteRio.MachineLearning.Face
         {
             // Ids and images pair by index, so both lists must be non-empty and the same length.
             // Otherwise the lists are emptied and the recognizer keeps whatever model it already
-            // had. The caller's lists are stored as they are, not copied.
+            // had. The caller's lists are stored as they are, not copied. Both ways the grayscale
+            // copies of an earlier call are replaced, so they are released first.
+            foreach (Tuple<int, Mat> _gray_face in this.m_GrayScaleFaceImagesList)
+            {
+                CDisposable.DisposeSafely(_gray_face.Item2);
+            }
+
             if (_FaceIdList != null && _FaceIdList.Count > 0 && _FaceImagesList != null && _FaceImagesList.Count > 0 && _FaceIdList.Count == _FaceImagesList.Count)
             {
                 m_FaceIdList = _FaceIdList;
@@ -392,11 +398,13 @@ namespace ElteRio.MachineLearning.Face
             lock (SyncLocker)
             {
                 Mat _mat_video = new Mat();
-                this.m_VideoCapture.Read(_mat_video);
+                this.m_VideoCapture?.Read(_mat_video);
 
-                // When no frame is read, the previous picture stays on the screen.
+                // When no frame is read, or there is no camera because no screen was given, the
+                // previous picture stays on the screen.
                 if (_mat_video.Empty())
                 {
+                    CDisposable.DisposeSafely(_mat_video);
                     return;
                 }
 
@@ -430,12 +438,16 @@ namespace ElteRio.MachineLearning.Face
                         CDisposable.DisposeSafely(this.m_LastDetectedFaceImage);
 
                         // Now just pick the first face in the list of strong faces
-                        this.m_LastDetectedFaceImage = new Mat(_mat_video, face);
-                        // Resizing to CFaceConstants.MAX_FRAM_SIZE gives every queued face one
-                        // size, which Eigen and Fisher prediction need.
-                        this.m_LastDetectedFaceImage = this.m_LastDetectedFaceImage.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                        using (Mat _face_image = new Mat(_mat_video, face))
+                        {
+                            // Resizing to CFaceConstants.MAX_FRAM_SIZE gives every queued face one
+                            // size, which Eigen and Fisher prediction need.
+                            this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                        }
 
-                        this.m_DetectedFacesQueue.Enqueue(this.m_LastDetectedFaceImage);
+                        // The queue holds its own copy, released when a pass clears the queue, so
+                        // releasing the last face on the next tick leaves the queued one usable.
+                        this.m_DetectedFacesQueue.Enqueue(this.m_LastDetectedFaceImage.Clone());
 
                         // The box is drawn after Resize has copied the face out, so the green
                         // border shows only on screen and never in the queued face.
@@ -504,6 +516,7 @@ namespace ElteRio.MachineLearning.Face
                     }
                     
                     int predict = this.m_FaceRecognizer.Predict(gray);
+                    CDisposable.DisposeSafely(gray);
                     if (predict >= 0)
                     {
                         match_count++;
@@ -551,7 +564,12 @@ namespace ElteRio.MachineLearning.Face
                 }
 
                 // The queue is emptied after every evaluated pass, whatever the outcome, so each
-                // decision uses only the faces queued since the previous one.
+                // decision uses only the faces queued since the previous one. The faces are released
+                // here, after the last use of the matched one.
+                foreach (Mat _detected_face_image in this.m_DetectedFacesQueue)
+                {
+                    CDisposable.DisposeSafely(_detected_face_image);
+                }
                 this.m_DetectedFacesQueue.Clear();
             }
         }
@@ -606,6 +624,18 @@ namespace ElteRio.MachineLearning.Face
             {
                 CDisposable.DisposeSafely(m_VideoCapture);
                 m_VideoCapture = null;
+            }
+            catch { }
+
+            try
+            {
+                CDisposable.DisposeSafely(m_LastDetectedFaceImage);
+                m_LastDetectedFaceImage = null;
+                foreach (Mat _detected_face_image in m_DetectedFacesQueue)
+                {
+                    CDisposable.DisposeSafely(_detected_face_image);
+                }
+                m_DetectedFacesQueue.Clear();
             }
             catch { }
         }

@@ -158,8 +158,9 @@ namespace ElteRio.MachineLearning.Face
         /// <returns>Image.</returns>
         public Image GetFaceImage()
         {
-            // Builds a new Bitmap from the last accepted face on each call.
-            return this.m_LastDetectedFaceImage.ToBitmap();
+            // Builds a new Bitmap from the last accepted face on each call, or gives null before
+            // the first one.
+            return this.m_LastDetectedFaceImage?.ToBitmap();
         }
 
         /// <summary>
@@ -177,6 +178,7 @@ namespace ElteRio.MachineLearning.Face
 
                 if (_mat_video.Empty())
                 {
+                    CDisposable.DisposeSafely(_mat_video);
                     return;
                 }
 
@@ -212,10 +214,12 @@ namespace ElteRio.MachineLearning.Face
                                 CDisposable.DisposeSafely(this.m_LastDetectedFaceImage);
 
                                 // Now just pick the first face in the list of strong faces
-                                this.m_LastDetectedFaceImage = new Mat(_mat_video, face);
-                                // This is the same size as the faces queued for recognition, so a
-                                // captured picture matches what Predict later sees.
-                                this.m_LastDetectedFaceImage = this.m_LastDetectedFaceImage.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                                using (Mat _face_image = new Mat(_mat_video, face))
+                                {
+                                    // This is the same size as the faces queued for recognition, so
+                                    // a captured picture matches what Predict later sees.
+                                    this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                                }
 
                                 // The box is drawn after Resize copied the face, so the border
                                 // shows on screen but not in the captured face.
@@ -274,6 +278,13 @@ namespace ElteRio.MachineLearning.Face
             {
                 CDisposable.DisposeSafely(m_VideoCapture);
                 m_VideoCapture = null;
+            }
+            catch { }
+
+            try
+            {
+                CDisposable.DisposeSafely(m_LastDetectedFaceImage);
+                m_LastDetectedFaceImage = null;
             }
             catch { }
         }

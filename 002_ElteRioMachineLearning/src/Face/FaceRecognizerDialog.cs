@@ -165,6 +165,7 @@ namespace ElteRio.MachineLearning.Face
             if (m_VideoDeviceIndex >= 0)
             {
                 m_FaceRecognizer = new CFaceRecognizer(m_VideoDeviceIndex, pnlVideoScreen, enRecognitionAlgorithm.LBPH);
+                m_FaceRecognizer.ContinueRecognizing = m_ContinueRecognizing;
                 m_FaceRecognizer.OnFaceRecognized += new FaceRecognized(OnFaceRecognized_Handler);
             }
 
