@@ -566,12 +566,20 @@ namespace ElteRio.MachineLearning.Face
                 // The queue is emptied after every evaluated pass, whatever the outcome, so each
                 // decision uses only the faces queued since the previous one. The faces are released
                 // here, after the last use of the matched one.
-                foreach (Mat _detected_face_image in this.m_DetectedFacesQueue)
-                {
-                    CDisposable.DisposeSafely(_detected_face_image);
-                }
-                this.m_DetectedFacesQueue.Clear();
+                this.ClearDetectedFacesQueue();
             }
+        }
+
+        /// <summary>
+        /// Releases the queued faces and empties the queue.
+        /// </summary>
+        private void ClearDetectedFacesQueue()
+        {
+            foreach (Mat _detected_face_image in this.m_DetectedFacesQueue)
+            {
+                CDisposable.DisposeSafely(_detected_face_image);
+            }
+            this.m_DetectedFacesQueue.Clear();
         }
 
         #region IDisposable Implementation
@@ -631,11 +639,7 @@ namespace ElteRio.MachineLearning.Face
             {
                 CDisposable.DisposeSafely(m_LastDetectedFaceImage);
                 m_LastDetectedFaceImage = null;
-                foreach (Mat _detected_face_image in m_DetectedFacesQueue)
-                {
-                    CDisposable.DisposeSafely(_detected_face_image);
-                }
-                m_DetectedFacesQueue.Clear();
+                ClearDetectedFacesQueue();
             }
             catch { }
         }
