@@ -10,12 +10,12 @@ namespace ElteRio.MachineLearning.Face
         /// <summary>
         /// Every enrolled and queued face is resized to this, so Eigen and Fisher see one size.
         /// </summary>
-        public static readonly Size MAX_FRAM_SIZE = new Size(100, 100);
+        public static readonly Size MAX_FRAME_SIZE = new Size(100, 100);
 
         /// <summary>
         /// Matches a recognizer pass needs. The detector and the recognizer both tick every 100 ms,
         /// so a pass mostly holds a single face.
         /// </summary>
-        public const int FATCH_MATCH_VERIFY_COUNT = 1;
+        public const int FACE_MATCH_VERIFY_COUNT = 1;
     }
 }

@@ -440,9 +440,9 @@ namespace ElteRio.MachineLearning.Face
                         // Now just pick the first face in the list of strong faces
                         using (Mat _face_image = new Mat(_mat_video, face))
                         {
-                            // Resizing to CFaceConstants.MAX_FRAM_SIZE gives every queued face one
+                            // Resizing to CFaceConstants.MAX_FRAME_SIZE gives every queued face one
                             // size, which Eigen and Fisher prediction need.
-                            this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                            this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAME_SIZE);
                         }
 
                         // The queue holds its own copy, released when a pass clears the queue, so
@@ -535,7 +535,7 @@ namespace ElteRio.MachineLearning.Face
 
                 // The reported id is the first one matched, even when faces of other ids helped
                 // reach the count.
-                if (match_count >= CFaceConstants.FATCH_MATCH_VERIFY_COUNT)
+                if (match_count >= CFaceConstants.FACE_MATCH_VERIFY_COUNT)
                 {
                     if (this.OnFaceRecognized != null)
                     {

@@ -218,7 +218,7 @@ namespace ElteRio.MachineLearning.Face
                                 {
                                     // This is the same size as the faces queued for recognition, so
                                     // a captured picture matches what Predict later sees.
-                                    this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAM_SIZE);
+                                    this.m_LastDetectedFaceImage = _face_image.Resize(CFaceConstants.MAX_FRAME_SIZE);
                                 }
 
                                 // The box is drawn after Resize copied the face, so the border
