@@ -451,7 +451,7 @@ namespace ElteRio.MachineLearning.Face
 
                         // The box is drawn after Resize has copied the face out, so the green
                         // border shows only on screen and never in the queued face.
-                        Cv2.Rectangle(_mat_video, face, new Scalar(0, 255, 0), 2, LineTypes.Link8, 0);
+                        Cv2.Rectangle(_mat_video, face, new Scalar(0, 255, 0), this.RectangleThickness, LineTypes.Link8, 0);
                     }
                 }
 

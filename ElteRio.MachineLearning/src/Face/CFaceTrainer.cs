@@ -223,7 +223,7 @@ namespace ElteRio.MachineLearning.Face
 
                                 // The box is drawn after Resize copied the face, so the border
                                 // shows on screen but not in the captured face.
-                                Cv2.Rectangle(_mat_video, face, new Scalar(0, 255, 0), 2, LineTypes.Link8, 0);
+                                Cv2.Rectangle(_mat_video, face, new Scalar(0, 255, 0), this.RectangleThickness, LineTypes.Link8, 0);
 
                                 if (this.OnFaceDetected != null)
                                 {
